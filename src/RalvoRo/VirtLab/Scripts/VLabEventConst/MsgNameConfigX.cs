@@ -1,0 +1,14 @@
+namespace RalvoRo.LabEvent
+{
+    public class MsgNamesEx
+    {
+        public static class UI
+        {
+            #region BaseData
+
+            public const string ReadingItemPosReset = "ReadingItemPosReset";
+
+            #endregion
+        }
+    }
+}
