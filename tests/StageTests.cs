@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Autofac;
+using LitJson;
+using ND;
+using RalvoRo;
+using RalvoRo.LabFramework;
+using UnityEngine;
+using Xunit;
+
+public class StageTests
+{
+    private readonly List<string> sent = new();
+    private readonly CenterGameStage stage;
+    private static Dictionary<string, GameObject> Objects => Singleton<LabObjectManager>.Instance.Objects;
+    private static VLabApplicationImpl Lua => VLabApplication.ApplicationImpl;
+
+    public StageTests()
+    {
+        VLabMsgUtil.MsgSent += (channel, msgName, _) => sent.Add($"{channel}:{msgName}");
+        new GameObject("Scheduler").AddComponent<Scheduler>();
+        stage = new GameObject("Stage").AddComponent<CenterGameStage>();
+    }
+
+    private static void Save(string guid)
+    {
+        var data = JsonMapper.ToObject($$"""{"GUID":"{{guid}}","LabObjectType":{{guid}},"ClassAndABName":"{{guid}}","TransformInfo":{"PositionX":1,"PositionY":2,"PositionZ":3,"RotateX":0,"RotateY":0,"RotateZ":0.6,"RotateW":0.8} }""");
+        Singleton<LabModelInstance>.Instance.sceneModelInstance.equipObjectModelInstance.GetAllEquipObjectInstance()[guid] = new EquipObjectInstance { equipInstance = data };
+        Singleton<LabObjectManager>.Instance.AddLabObj(guid, data);
+        AppData.LabObjUnitManager.Add(new LabObjUnit(int.Parse(guid), guid, guid + ".lua"));
+    }
+
+    private static void Play(Action start)
+    {
+        start();
+        for (int i = 0; i < 9; i++)
+        {
+            MonoBehaviour.PlayFrame();
+        }
+    }
+
+    [Fact]
+    public void SchedulerTicksTheFrameworkAndLogsItsFaults()
+    {
+        var ticked = false;
+        Play(() => NDLoad.LoadPrefabAsync<GameObject>("none", "none", x =>
+        {
+            ticked = true;
+            throw new Exception();
+        }));
+        Assert.True(ticked);
+    }
+
+    [Fact]
+    public void StageIsTheAppsStageUntilItIsDestroyed()
+    {
+        Assert.Same(stage, VLabApplication.GameStage);
+        UnityEngine.Object.Destroy(stage.gameObject);
+        Assert.Null(VLabApplication.GameStage);
+    }
+
+    [Fact]
+    public void AssetBundleSettingIsTheOppositeOfLocalResource()
+    {
+        stage.IsUseAssetBundle = true;
+        Assert.False(DependencyInjection.Container.Resolve<IVLabCommon>().UseLocalResource);
+        stage.IsUseAssetBundle = false;
+        Assert.False(stage.IsUseAssetBundle);
+    }
+
+    [Fact]
+    public void LoadCreatesTheSavedObjectsShownAndOpensTheUI()
+    {
+        Save("501");
+        Play(stage.Load);
+        Assert.True(Objects["501"].activeSelf && Lua.LuaObjects.ContainsKey("501") && Lua.AllElementsLoaded);
+        Assert.Contains("UI:Open", sent);
+    }
+
+    [Fact]
+    public void LoadAsyncPlacesBundledObjectsAndHandsAllToLua()
+    {
+        Save("601");
+        Save("602");
+        File.WriteAllText(Directory.CreateDirectory("LabObjStore/601_Standalone/EleResource/AssetBundle") + "/601.ab", "");
+        Play(stage.LoadAsync);
+        var placed = Objects["601"].transform;
+        Assert.Equal((stage.transform, new Vector3(1, 2, 3), new Quaternion(0, 0, 0.6f, 0.8f)), (placed.parent, placed.position, placed.localRotation));
+        Assert.Contains("\"LuaAgent\":\"601.lua\"", Lua.LuaObjects["601"]);
+        Assert.True(!Objects.ContainsKey("602") && Lua.LuaObjects.ContainsKey("602") && Lua.AllElementsLoaded);
+        Assert.Contains("UIKnowledgeTree:Create", sent);
+    }
+
+    [Fact]
+    public void DeleteLabObjectRemovesItFromTheDataCenterLuaAndScene()
+    {
+        Save("701");
+        Play(stage.Load);
+        var go = Objects["701"];
+        stage.DeleteLabObject(701);
+        Assert.False(go.activeSelf || Objects.ContainsKey("701") || Lua.LuaObjects.ContainsKey("701"));
+        Assert.Contains("UIKnowledgeTree:Delete", sent);
+    }
+}
