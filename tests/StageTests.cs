@@ -74,6 +74,7 @@ public class StageTests
     {
         Save("501");
         Play(stage.Load);
+        Assert.Same(stage.transform, Objects["501"].transform.parent);
         Assert.True(Objects["501"].activeSelf && Lua.LuaObjects.ContainsKey("501") && Lua.AllElementsLoaded);
         Assert.Contains("UI:Open", sent);
     }
