@@ -22,13 +22,9 @@ new GameObject("Scheduler").AddComponent<Scheduler>();
 var stage = new GameObject("CenterGameStage").AddComponent<CenterGameStage>();
 stage.IsUseAssetBundle = args[1] == "bundle";
 if (stage.IsUseAssetBundle)
-{
     stage.LoadAsync();
-}
 else
-{
     stage.Load();
-}
 for (int i = 0; i < 60; i++)
 {
     MonoBehaviour.PlayFrame();
@@ -42,4 +38,5 @@ foreach (var (guid, go) in Singleton<LabObjectManager>.Instance.Objects)
 {
     Console.WriteLine($"{guid} {go.name} at {go.transform.position} active: {go.activeSelf}");
 }
-Console.WriteLine($"Lua side: {string.Join(", ", VLabApplication.ApplicationImpl.LuaObjects)}; all elements loaded: {VLabApplication.ApplicationImpl.AllElementsLoaded}");
+var lua = VLabApplication.ApplicationImpl;
+Console.WriteLine($"Lua side: {string.Join(", ", lua.LuaObjects)}; all elements loaded: {lua.AllElementsLoaded}");

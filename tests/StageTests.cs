@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using Autofac;
 using LitJson;
 using ND;
@@ -19,13 +16,14 @@ public class StageTests
     public StageTests()
     {
         VLabMsgUtil.MsgSent += (channel, msgName, _) => sent.Add($"{channel}:{msgName}");
+        App.Init();
         new GameObject("Scheduler").AddComponent<Scheduler>();
         stage = new GameObject("Stage").AddComponent<CenterGameStage>();
     }
 
     private static void Save(string guid)
     {
-        var data = JsonMapper.ToObject($$"""{"GUID":"{{guid}}","LabObjectType":{{guid}},"ClassAndABName":"{{guid}}","TransformInfo":{"PositionX":1,"PositionY":2,"PositionZ":3,"RotateX":0,"RotateY":0,"RotateZ":0.6,"RotateW":0.8} }""");
+        var data = JsonMapper.ToObject($$"""{"GUID":"{{guid}}","LabObjectType":{{guid}},"ClassAndABName":"{{guid}}","TransformInfo":{"PositionX":1,"PositionY":2,"PositionZ":3,"RotateX":1,"RotateY":2,"RotateZ":3,"RotateW":4} }""");
         Singleton<LabModelInstance>.Instance.sceneModelInstance.equipObjectModelInstance.GetAllEquipObjectInstance()[guid] = new EquipObjectInstance { equipInstance = data };
         Singleton<LabObjectManager>.Instance.AddLabObj(guid, data);
         AppData.LabObjUnitManager.Add(new LabObjUnit(int.Parse(guid), guid, guid + ".lua"));
@@ -50,6 +48,7 @@ public class StageTests
             throw new Exception();
         }));
         Assert.True(ticked);
+        Assert.False(new GameObject("Scheduler").AddComponent<Scheduler>().gameObject.activeSelf);
     }
 
     [Fact]
@@ -84,10 +83,12 @@ public class StageTests
     {
         Save("601");
         Save("602");
+        Save("603");
+        AppData.LabObjUnitManager.RemoveAll(x => x.LabObjectType == 603);
         File.WriteAllText(Directory.CreateDirectory("LabObjStore/601_Standalone/EleResource/AssetBundle") + "/601.ab", "");
         Play(stage.LoadAsync);
         var placed = Objects["601"].transform;
-        Assert.Equal((stage.transform, new Vector3(1, 2, 3), new Quaternion(0, 0, 0.6f, 0.8f)), (placed.parent, placed.position, placed.localRotation));
+        Assert.Equal((stage.transform, new Vector3(1, 2, 3), new Quaternion(1, 2, 3, 4)), (placed.parent, placed.position, placed.localRotation));
         Assert.Contains("\"LuaAgent\":\"601.lua\"", Lua.LuaObjects["601"]);
         Assert.True(!Objects.ContainsKey("602") && Lua.LuaObjects.ContainsKey("602") && Lua.AllElementsLoaded);
         Assert.Contains("UIKnowledgeTree:Create", sent);

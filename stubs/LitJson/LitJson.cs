@@ -1,5 +1,4 @@
 // Stand-in for LitJson, on System.Text.Json's nodes.
-using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
 namespace LitJson
@@ -16,7 +15,7 @@ namespace LitJson
 
         public JsonData this[string key]
         {
-            get => new JsonData(node[key] ?? throw new KeyNotFoundException(key));
+            get => new JsonData(node[key]);
             set => node[key] = value?.node;
         }
 

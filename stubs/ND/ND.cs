@@ -17,7 +17,7 @@ namespace ND
         public static void LogAppError(string message) => Console.Error.WriteLine(message);
     }
 
-    // The engine stand-in plays the frames; no scene or timer is ever set.
+    // No scene or timer is ever set.
     public static class SceneM
     {
         public static void LinkScheduler(GameObject scheduler) { }
@@ -46,14 +46,8 @@ namespace ND
     public static class NDLoad
     {
         // A bundle is a file at path; a later tick hands over its asset, or null.
-        public static void LoadPrefabAsync<T>(string path, string assetName, Action<GameObject> callback) => Coroutine.Due.Add(() =>
-        {
-            if (!File.Exists(path))
-            {
-                U3DUtil.LogAppError($"No asset bundle at {path}");
-            }
-            callback(File.Exists(path) ? new GameObject(assetName) : null);
-        });
+        public static void LoadPrefabAsync<T>(string path, string assetName, Action<GameObject> callback) =>
+            Coroutine.Due.Add(() => callback(File.Exists(path) ? new GameObject(assetName) : null));
 
         public static GameObject Instantiate(GameObject prefab, Transform parent) =>
             prefab == null ? null : new GameObject(prefab.name) { transform = { parent = parent } };

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: one scene; MonoBehaviour.PlayFrame() plays a frame.
+// Stand-in for the Unity engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        // One scene here: nothing to keep.
+        // One scene: nothing to keep.
         public static void DontDestroyOnLoad(Object target) { }
 
         public static void Destroy(GameObject target)
@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        // Read only by SceneM.Update, which has no scene to move.
+        // Only SceneM.Update reads it; it moves nothing.
         public static float deltaTime => 0;
     }
 
@@ -71,7 +71,7 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine) => coroutines.Add(Run(routine));
 
-        // A yielded IEnumerator runs nested at once; any other yield waits a frame.
+        // A yielded IEnumerator runs nested; other yields wait a frame.
         private static IEnumerator Run(IEnumerator routine)
         {
             while (routine.MoveNext())

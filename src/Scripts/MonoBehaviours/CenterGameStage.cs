@@ -136,6 +136,8 @@ namespace RalvoRo
         public void LoadByLabObjectDataListAsync(List<JsonData> labObjDatas, Action CompleteCallback, bool bIsUndoRedo = false, bool bActive = false)
         {
             int count = 0;
+            if (labObjDatas.Count == 0)
+                CompleteCallback?.Invoke();
             foreach (var labObjData in labObjDatas)
             {
                 if (!labObjData.ContainsKey("LuaData"))
@@ -195,6 +197,8 @@ namespace RalvoRo
 
                         });
                     }
+                    else if (labObjDatas.Count == ++count)
+                        CompleteCallback?.Invoke();
                 }
 
             }

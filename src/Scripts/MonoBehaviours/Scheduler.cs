@@ -19,6 +19,11 @@ namespace RalvoRo
             {
                 _gInstance = this;
             }
+            else
+            {
+                Destroy(gameObject);
+                return;
+            }
 
             if (flagScheduler)
             {

@@ -20,7 +20,7 @@ namespace RalvoRo.LabFramework
         public static readonly LabObjUnitManager LabObjUnitManager = new();
     }
 
-    // The data center: each lab object's data and GameObject by GUID.
+    // The data center, by GUID.
     public class LabObjectManager
     {
         private readonly Dictionary<string, JsonData> datas = new();
@@ -78,8 +78,7 @@ namespace RalvoRo.LabFramework
             public static void CreateObject(JsonData data)
             {
                 var guid = (string)data["GUID"];
-                var go = new GameObject((string)data["ClassAndABName"]);
-                go.transform.parent = VLabApplication.GameStage.RootTransform();
+                var go = new GameObject((string)data["ClassAndABName"]) { transform = { parent = VLabApplication.GameStage.RootTransform() } };
                 Singleton<LabObjectManager>.Instance.AddLabObj(guid, data);
                 Singleton<LabObjectManager>.Instance.ReplaceLabObj(guid, go);
                 VLabApplication.ApplicationImpl.LabObjectCreateByLua(guid, go.name, data.ToJson());

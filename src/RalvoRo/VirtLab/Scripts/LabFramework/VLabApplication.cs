@@ -35,7 +35,7 @@ namespace RalvoRo.LabFramework
         public static VLabApplicationImpl ApplicationImpl;
     }
 
-    // The lab's Lua side is kept as the JSON it was handed, by GUID.
+    // The Lua side: the JSON it was handed, by GUID.
     public class VLabApplicationImpl
     {
         public LabObjUnitManager LabObjUnitManager => AppData.LabObjUnitManager;
