@@ -9,7 +9,7 @@ namespace RalvoRo
         public bool ac;
 
         private static Scheduler _gInstance;
-        private static bool flagScheduler;
+        private static bool lazyCreated;
 
         private void Awake()
         {
@@ -25,7 +25,7 @@ namespace RalvoRo
                 return;
             }
 
-            if (flagScheduler)
+            if (lazyCreated)
             {
                 return;
             }
@@ -40,7 +40,7 @@ namespace RalvoRo
             {
                 if (_gInstance == null)
                 {
-                    flagScheduler = true;
+                    lazyCreated = true;
                     _gInstance = new GameObject("Scheduler").AddComponent<Scheduler>();
                 }
 
@@ -50,7 +50,7 @@ namespace RalvoRo
 
         private void Update()
         {
-            if (flagScheduler)
+            if (lazyCreated)
             {
                 return;
             }
