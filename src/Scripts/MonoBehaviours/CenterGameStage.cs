@@ -38,11 +38,11 @@ namespace RalvoRo
 
         private void Awake()
         {
-            U3DUtil.LogAppInfo($"GameStage Awake");
+            U3DUtil.LogAppInfo("GameStage Awake");
 
             if (VLabApplication.GameStage is not null)
             {
-                U3DUtil.LogAppError($"VLabApplication.GameStage is not null");
+                U3DUtil.LogAppError("VLabApplication.GameStage is not null");
             }
 
             VLabApplication.GameStage = this;
